@@ -1,0 +1,9 @@
+namespace Buildistic.Properties
+{
+    /// <summary>
+    /// User settings.
+    /// </summary>
+    internal sealed partial class Settings
+    {
+    }
+}
