@@ -9,19 +9,6 @@ using System.Xml;
 
 namespace Buildistic
 {
-    public struct TrackAttributes
-    {
-        public string name;
-
-        public float x;
-
-        public float y;
-
-        public string collision_model;
-
-        public string render_model;
-    }
-
     /// <summary>
     /// Holds a level's tracks and objects; every object in objects is also in rTree, and addObject,
     /// deleteObject and updateObject keep the two in step.

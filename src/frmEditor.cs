@@ -666,7 +666,9 @@ namespace Buildistic
 
         private void frmEditor_Load(object sender, EventArgs e)
         {
-
+            // Mono keeps the overflow positions of the buttons that did not fit the designer
+            // height, so the strip is laid out again once the window has its size.
+            this.objectsToolStrip1.PerformLayout();
         }
 
         private void mnuHelp_Click(object sender, EventArgs e)
