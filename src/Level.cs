@@ -88,7 +88,7 @@ namespace Buildistic
                     }
                     trackAttribute.collision_model = xmlElement3.GetAttribute("collisionModel");
                     trackAttribute.render_model = xmlElement3.GetAttribute("renderModel");
-                    this.tracks.Add(new Track(trackAttribute));
+                    this.addTrack(new Track(trackAttribute));
                 }
             }
             XmlElement xmlElement4 = (XmlElement)xmlElement.SelectSingleNode("Objects");
@@ -191,7 +191,7 @@ namespace Buildistic
                             trackAttribute.collision_model = ws[4];
                             trackAttribute.render_model = ws[5];
                             Track track = new Track(trackAttribute);
-                            this.tracks.Add(track);
+                            this.addTrack(track);
                         }
                         else
                         {

@@ -13,7 +13,7 @@ namespace Buildistic
         }
 
         public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType) {
-            return (destinationType == typeof(PointF));
+            return (destinationType == typeof(string));
         }
 
         public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value) {
