@@ -38,13 +38,6 @@ namespace Buildistic.Tests
             return (T)level.findObjectsByName(name)[i];
         }
 
-        void Place(string type, params float[] xy)
-        {
-            Item(type).PerformClick();
-            for (int i = 0; i < xy.Length; i += 2)
-                Click(MouseButtons.Left, xy[i], xy[i + 1]);
-        }
-
         void Shift(bool down)
         {
             Call(form, down ? "OnKeyDown" : "OnKeyUp", new KeyEventArgs(Keys.ShiftKey | Keys.Shift));

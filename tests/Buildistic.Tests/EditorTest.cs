@@ -83,6 +83,14 @@ namespace Buildistic.Tests
             Mouse("MouseUp", button, x, y);
         }
 
+        /// <summary>Picks the type in the object strip and clicks it onto each world point.</summary>
+        protected void Place(string type, params float[] xy)
+        {
+            Item(type).PerformClick();
+            for (int i = 0; i < xy.Length; i += 2)
+                Click(MouseButtons.Left, xy[i], xy[i + 1]);
+        }
+
         protected void Drag(MouseButtons button, float x0, float y0, float x1, float y1)
         {
             Mouse("MouseDown", button, x0, y0);

@@ -23,11 +23,8 @@ namespace Buildistic.Tests
             System.IO.File.Delete(tempLevel);
 
             level.Name = "Demo";
-            Item("Ball").PerformClick();
-            Click(MouseButtons.Left, 0, 0);
-            Click(MouseButtons.Left, 10, 10);
-            Item("Goal").PerformClick();
-            Click(MouseButtons.Left, 30, 0);
+            Place("Ball", 0, 0, 10, 10);
+            Place("Goal", 30, 0);
             Item("btnPlayLevel").PerformClick();
 
             Assert.Equal("Level: Demo\nTracks: 0\nBall: 2\nGoal: 1\n", System.IO.File.ReadAllText(output));

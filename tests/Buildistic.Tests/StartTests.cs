@@ -51,8 +51,7 @@ namespace Buildistic.Tests
         [Fact]
         public void MessageAddedInTheEditorIsSaved()
         {
-            Item("Goal").PerformClick();
-            Click(MouseButtons.Left, 20, 20);
+            Place("Goal", 20, 20);
             LevelObjects.LevelObject goal = Objects()[0];
 
             PropertyDescriptor messages = TypeDescriptor.GetProperties(goal)["Messages"];
