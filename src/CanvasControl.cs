@@ -252,6 +252,11 @@ namespace Buildistic {
 			// Takes focus on click.
 			Select();
 
+			// Mono also reports the buttons already held; keep only the one pressed now.
+			MouseButtons held = ( mouse_buttons[0] ? MouseButtons.Left : 0 ) | ( mouse_buttons[1] ? MouseButtons.Right : 0 ) | ( mouse_buttons[2] ? MouseButtons.Middle : 0 );
+			if( ( e.Button & ~held ) != 0 )
+				e = new MouseEventArgs( e.Button & ~held, e.Clicks, e.X, e.Y, e.Delta );
+
 			// Check and Update mouse_buttons array to keep track
 			// of which buttons are currently pressed.
 			if( e.Button == MouseButtons.Left )
@@ -275,6 +280,10 @@ namespace Buildistic {
 		}
 
 		protected override void OnMouseUp( MouseEventArgs e ) {
+
+			// Mono also reports the buttons still held; keep only the one released now.
+			if( ( e.Button & ~Control.MouseButtons ) != 0 )
+				e = new MouseEventArgs( e.Button & ~Control.MouseButtons, e.Clicks, e.X, e.Y, e.Delta );
 
 			// Check and Update mouse_buttons array to keep track
 			// of which buttons are currently pressed.

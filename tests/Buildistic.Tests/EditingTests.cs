@@ -167,10 +167,12 @@ namespace Buildistic.Tests
             Shift(false);
             AssertAt(50, 50, Named<Bumper>("bumper1"));
 
-            // A right click while placing takes the new object away.
+            // A right click while placing takes the new object away; Mono reports both buttons.
             Mouse("MouseDown", MouseButtons.Left, 100, 0);
-            Mouse("MouseDown", MouseButtons.Right, 100, 0);
+            Mouse("MouseDown", MouseButtons.Left | MouseButtons.Right, 100, 0);
             Assert.Equal(2, Objects().Count);
+            Mouse("MouseUp", MouseButtons.Left | MouseButtons.Right, 100, 0);
+            Mouse("MouseUp", MouseButtons.Left, 100, 0);
 
             Click(MouseButtons.Right, 0, 0);
             Assert.Equal(ToolEnum.SELECT_AND_MOVE, Global.toolGroup.selected);
@@ -199,13 +201,13 @@ namespace Buildistic.Tests
             AssertAt(30, 10, right);
             Assert.Same(ball, level.findObjects(new R_Tree.Rect(10, 10, 10, 10))[0]);
 
-            // A right click during a move puts them back.
+            // A right click during a move puts them back; Mono reports both buttons.
             Mouse("MouseDown", MouseButtons.Left, 30, 10);
             Mouse("MouseMove", MouseButtons.Left, 50, 10);
-            Mouse("MouseDown", MouseButtons.Right, 50, 10);
+            Mouse("MouseDown", MouseButtons.Left | MouseButtons.Right, 50, 10);
             AssertAt(30, 10, right);
             AssertAt(10, 10, ball);
-            Mouse("MouseUp", MouseButtons.Right, 50, 10);
+            Mouse("MouseUp", MouseButtons.Left | MouseButtons.Right, 50, 10);
             Mouse("MouseUp", MouseButtons.Left, 50, 10);
 
             // A drag on empty space selects what it covers.
