@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml;
@@ -77,12 +78,13 @@ namespace Buildistic
                     XmlElement xmlElement3 = (XmlElement)xmlNode;
                     trackAttribute.name = xmlElement3.GetAttribute("name");
                     // A missing or non-numeric coordinate loads as 0 instead of failing the whole
-                    // file.
-                    if (!Single.TryParse(xmlElement3.GetAttribute("x"), out trackAttribute.x))
+                    // file. Numbers are read and written in the invariant culture, so a file
+                    // reads the same on every machine.
+                    if (!Single.TryParse(xmlElement3.GetAttribute("x"), NumberStyles.Float, CultureInfo.InvariantCulture, out trackAttribute.x))
                     {
                         trackAttribute.x = 0f;
                     }
-                    if (!Single.TryParse(xmlElement3.GetAttribute("y"), out trackAttribute.y))
+                    if (!Single.TryParse(xmlElement3.GetAttribute("y"), NumberStyles.Float, CultureInfo.InvariantCulture, out trackAttribute.y))
                     {
                         trackAttribute.y = 0f;
                     }
@@ -132,11 +134,8 @@ namespace Buildistic
             {
                 XmlElement xmlElement3 = xmlDocument.CreateElement("Track");
                 xmlElement3.SetAttribute("name", track.Name);
-                // ToString uses the current culture, and the loader's TryParse does the same; a
-                // file moved between cultures with different decimal separators may read back as
-                // 0.
-                xmlElement3.SetAttribute("x", track.Offset_X.ToString());
-                xmlElement3.SetAttribute("y", track.Offset_Y.ToString());
+                xmlElement3.SetAttribute("x", track.Offset_X.ToString(CultureInfo.InvariantCulture));
+                xmlElement3.SetAttribute("y", track.Offset_Y.ToString(CultureInfo.InvariantCulture));
                 xmlElement3.SetAttribute("renderModel", track.Render_model);
                 xmlElement3.SetAttribute("collisionModel", track.Collision_Model);
                 xmlElement2.AppendChild(xmlElement3);
@@ -186,8 +185,8 @@ namespace Buildistic
                             trackAttribute.name = ws[1];
                             // Unlike the XML path, a missing or bad field here throws and aborts
                             // the load with the line number.
-                            trackAttribute.x = Single.Parse(ws[2]);
-                            trackAttribute.y = Single.Parse(ws[3]);
+                            trackAttribute.x = Single.Parse(ws[2], CultureInfo.InvariantCulture);
+                            trackAttribute.y = Single.Parse(ws[3], CultureInfo.InvariantCulture);
                             trackAttribute.collision_model = ws[4];
                             trackAttribute.render_model = ws[5];
                             Track track = new Track(trackAttribute);
@@ -239,7 +238,7 @@ namespace Buildistic
             }
             // The factory builds the object from name and position only; the remaining fields are
             // set below from their fixed positions.
-            Buildistic.LevelObjects.LevelObject pointF = Buildistic.LevelObjects.ObjectFactory.Create(lower, strArrays[1], new PointF(Single.Parse(strArrays[2]), Single.Parse(strArrays[3])));
+            Buildistic.LevelObjects.LevelObject pointF = Buildistic.LevelObjects.ObjectFactory.Create(lower, strArrays[1], new PointF(Single.Parse(strArrays[2], CultureInfo.InvariantCulture), Single.Parse(strArrays[3], CultureInfo.InvariantCulture)));
             if (pointF == null)
             {
                 return null;
@@ -247,44 +246,44 @@ namespace Buildistic
             if (lower == "ball")
             {
                 Buildistic.LevelObjects.Ball ball = (Buildistic.LevelObjects.Ball)pointF;
-                ball.Health = Single.Parse(strArrays[4]);
-                ball.Mass = Single.Parse(strArrays[5]);
-                ball.Radius = Single.Parse(strArrays[6]);
+                ball.Health = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
+                ball.Mass = Single.Parse(strArrays[5], CultureInfo.InvariantCulture);
+                ball.Radius = Single.Parse(strArrays[6], CultureInfo.InvariantCulture);
                 return ball;
             }
             if (lower == "deadball")
             {
                 Buildistic.LevelObjects.DeadBall deadBall = (Buildistic.LevelObjects.DeadBall)pointF;
-                deadBall.Mass = Single.Parse(strArrays[4]);
-                deadBall.Radius = Single.Parse(strArrays[5]);
+                deadBall.Mass = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
+                deadBall.Radius = Single.Parse(strArrays[5], CultureInfo.InvariantCulture);
                 return deadBall;
             }
             if (lower == "bumper")
             {
                 Buildistic.LevelObjects.Bumper bumper = (Buildistic.LevelObjects.Bumper)pointF;
-                bumper.Force = Single.Parse(strArrays[4]);
-                bumper.Radius = Single.Parse(strArrays[5]);
+                bumper.Force = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
+                bumper.Radius = Single.Parse(strArrays[5], CultureInfo.InvariantCulture);
                 return bumper;
             }
             if (lower == "revgravbumper")
             {
                 Buildistic.LevelObjects.RevGravBumper revGravBumper = (Buildistic.LevelObjects.RevGravBumper)pointF;
-                revGravBumper.Force = Single.Parse(strArrays[4]);
-                revGravBumper.Radius = Single.Parse(strArrays[5]);
+                revGravBumper.Force = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
+                revGravBumper.Radius = Single.Parse(strArrays[5], CultureInfo.InvariantCulture);
                 return revGravBumper;
             }
             if (lower == "spawnerbumper")
             {
                 Buildistic.LevelObjects.SpawnerBumper spawnerBumper = (Buildistic.LevelObjects.SpawnerBumper)pointF;
-                spawnerBumper.Force = Single.Parse(strArrays[4]);
-                spawnerBumper.Radius = Single.Parse(strArrays[5]);
+                spawnerBumper.Force = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
+                spawnerBumper.Radius = Single.Parse(strArrays[5], CultureInfo.InvariantCulture);
                 spawnerBumper.SpawnCount = Int32.Parse(strArrays[6]);
                 return spawnerBumper;
             }
             if (lower == "teleportentrance")
             {
                 Buildistic.LevelObjects.TeleportEntrance teleportEntrance = (Buildistic.LevelObjects.TeleportEntrance)pointF;
-                teleportEntrance.Radius = Single.Parse(strArrays[4]);
+                teleportEntrance.Radius = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
                 // Every token after the radius is an exit name, so an entrance may list zero or
                 // more exits.
                 for (int i = 5; i < (int)strArrays.Length; i++)
@@ -301,28 +300,28 @@ namespace Buildistic
             if (lower == "goal")
             {
                 Buildistic.LevelObjects.Goal goal = (Buildistic.LevelObjects.Goal)pointF;
-                goal.quota = Single.Parse(strArrays[4]);
-                goal.Radius = Single.Parse(strArrays[5]);
+                goal.quota = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
+                goal.Radius = Single.Parse(strArrays[5], CultureInfo.InvariantCulture);
                 return goal;
             }
             if (lower == "peg")
             {
                 Buildistic.LevelObjects.Peg peg = (Buildistic.LevelObjects.Peg)pointF;
-                peg.Radius = Single.Parse(strArrays[4]);
+                peg.Radius = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
                 return peg;
             }
             if (lower == "turbine")
             {
                 Buildistic.LevelObjects.Turbine turbine = (Buildistic.LevelObjects.Turbine)pointF;
-                turbine.speed = Single.Parse(strArrays[4]);
-                turbine.Radius = Single.Parse(strArrays[5]);
+                turbine.speed = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
+                turbine.Radius = Single.Parse(strArrays[5], CultureInfo.InvariantCulture);
                 return turbine;
             }
             if (lower == "freeturbine")
             {
                 Buildistic.LevelObjects.FreeTurbine freeTurbine = (Buildistic.LevelObjects.FreeTurbine)pointF;
-                freeTurbine.Mass = Single.Parse(strArrays[4]);
-                freeTurbine.Radius = Single.Parse(strArrays[5]);
+                freeTurbine.Mass = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
+                freeTurbine.Radius = Single.Parse(strArrays[5], CultureInfo.InvariantCulture);
                 return freeTurbine;
             }
             // Types the factory knows but this reader does not list return null, so the caller
@@ -332,9 +331,9 @@ namespace Buildistic
                 return null;
             }
             Buildistic.LevelObjects.HingedDoor hingedDoor = (Buildistic.LevelObjects.HingedDoor)pointF;
-            hingedDoor.Mass = Single.Parse(strArrays[4]);
-            hingedDoor.initialAng = Single.Parse(strArrays[5]);
-            hingedDoor.Radius = Single.Parse(strArrays[6]);
+            hingedDoor.Mass = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
+            hingedDoor.initialAng = Single.Parse(strArrays[5], CultureInfo.InvariantCulture);
+            hingedDoor.Radius = Single.Parse(strArrays[6], CultureInfo.InvariantCulture);
             return hingedDoor;
         }
         

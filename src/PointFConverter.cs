@@ -3,6 +3,7 @@ namespace Buildistic
     using System;
     using System.ComponentModel;
     using System.Drawing;
+    using System.Globalization;
 
     /// <summary>
     /// Lets the property grid show a PointF as editable text in the form "x, y".
@@ -25,9 +26,10 @@ namespace Buildistic
             try {
                 string input = (string)value;
                 // Splitting on both comma and space, with empty parts dropped, accepts "3, 4",
-                // "3,4" and "3 4" alike. Any parts after the second are ignored.
+                // "3,4" and "3 4" alike, with a dot as the decimal separator. Any parts after the
+                // second are ignored.
                 string[] parts = input.Split(new char[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                return new PointF(float.Parse(parts[0]), float.Parse(parts[1]));
+                return new PointF(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture));
             }
             catch {
                 // Any failure here, including fewer than two numbers, is reported with this
@@ -41,8 +43,9 @@ namespace Buildistic
                 throw new Exception("Invalid type to convert to!");
             }
             PointF pt = (PointF)value;
-            // Produces "3, 4", which ConvertFrom reads back.
-            return pt.X.ToString() + ", " + pt.Y.ToString();
+            // Produces "3, 4", which ConvertFrom reads back. Both use the invariant culture, so a
+            // decimal comma never meets the separating one.
+            return pt.X.ToString(CultureInfo.InvariantCulture) + ", " + pt.Y.ToString(CultureInfo.InvariantCulture);
         }
     }
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Diagnostics;
 using System.Windows.Forms;
 using System.Drawing;
+using System.Globalization;
 
 namespace Buildistic
 {
@@ -137,7 +138,8 @@ namespace Buildistic
         /// Each nonblank line holds "x0 y0 x1 y1", a line from (x0,y0) to (x1,y1). Lines that start
         /// where the previous one ended are chained into one polyline. For example, "0 0 1 0" then
         /// "1 0 1 1" give (0,0),(1,0),(1,1), and a following "5 5 6 6" starts a new polyline. A bad
-        /// number throws to the caller.
+        /// number throws to the caller. Numbers are read in the invariant culture, with a dot
+        /// as the decimal separator.
         /// </summary>
         protected void readTrackFile(StreamReader sr)
         {
@@ -154,8 +156,8 @@ namespace Buildistic
                 string[] parts = buffer.Trim().Split(' ');
 
                 // Read in each pair of coordinates.
-                PointF c0 = new PointF(float.Parse(parts[0]), float.Parse(parts[1]));
-                PointF c1 = new PointF(float.Parse(parts[2]), float.Parse(parts[3]));
+                PointF c0 = new PointF(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture));
+                PointF c1 = new PointF(float.Parse(parts[2], CultureInfo.InvariantCulture), float.Parse(parts[3], CultureInfo.InvariantCulture));
 
                 if (curSeg.Count == 0)
                 {

@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using System.Xml;
 using System.ComponentModel;
+using System.Globalization;
 
 namespace Buildistic
 {
@@ -15,7 +16,7 @@ namespace Buildistic
             public Turbine(XmlElement elem) : base(elem, LevelObject.HeightEnum.Z_BELOW, Properties.Resources.Turbine, 10.0f)
             {
                 // A missing or unparsable speed attribute falls back to 1.0.
-                if (float.TryParse(elem.GetAttribute("speed"), out speed) == false)
+                if (float.TryParse(elem.GetAttribute("speed"), NumberStyles.Float, CultureInfo.InvariantCulture, out speed) == false)
                 {
                     speed = 1.0f;
                 }
@@ -28,7 +29,7 @@ namespace Buildistic
                 this.WriteXmlAttributes(objNode);
 
                 // Write specialized properties
-                objNode.SetAttribute("speed", speed.ToString());
+                objNode.SetAttribute("speed", speed.ToString(CultureInfo.InvariantCulture));
                 
                 node.AppendChild(objNode);
             }

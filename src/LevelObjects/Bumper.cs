@@ -1,5 +1,6 @@
 using System.Xml;
 using System.ComponentModel;
+using System.Globalization;
 using Buildistic.Properties;
 
 namespace Buildistic.LevelObjects
@@ -13,7 +14,7 @@ namespace Buildistic.LevelObjects
         {
             // A missing or non-numeric force attribute falls back to 100 instead of failing the
             // load.
-            if (!float.TryParse(elem.GetAttribute("force"), out force))
+            if (!float.TryParse(elem.GetAttribute("force"), NumberStyles.Float, CultureInfo.InvariantCulture, out force))
             {
                 force = 100f;
             }
@@ -23,9 +24,9 @@ namespace Buildistic.LevelObjects
         {
             XmlElement elem = node.OwnerDocument.CreateElement("Bumper");
             base.WriteXmlAttributes(elem);
-            // Written with the current culture, the same culture TryParse uses when the
+            // Written in the invariant culture, the same culture TryParse uses when the
             // constructor reads it back.
-            elem.SetAttribute("force", force.ToString());
+            elem.SetAttribute("force", force.ToString(CultureInfo.InvariantCulture));
             node.AppendChild(elem);
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using System.ComponentModel;
+using System.Globalization;
 using Buildistic.Properties;
 
 namespace Buildistic.LevelObjects
@@ -13,7 +14,7 @@ namespace Buildistic.LevelObjects
             : base(elem, HeightEnum.Z_BELOW, Resources.FreeTurbine, 6f)
         {
             // A missing or non-numeric mass falls back to 3 instead of failing the load.
-            if (!float.TryParse(elem.GetAttribute("mass"), out mass))
+            if (!float.TryParse(elem.GetAttribute("mass"), NumberStyles.Float, CultureInfo.InvariantCulture, out mass))
             {
                 mass = 3f;
             }
@@ -23,8 +24,8 @@ namespace Buildistic.LevelObjects
         {
             XmlElement elem = node.OwnerDocument.CreateElement("FreeTurbine");
             base.WriteXmlAttributes(elem);
-            // Written with the current culture, which the constructor's TryParse also uses.
-            elem.SetAttribute("mass", mass.ToString());
+            // Written in the invariant culture, which the constructor's TryParse also uses.
+            elem.SetAttribute("mass", mass.ToString(CultureInfo.InvariantCulture));
             node.AppendChild(elem);
         }
 

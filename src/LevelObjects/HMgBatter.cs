@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using System.ComponentModel;
+using System.Globalization;
 
 
 namespace Buildistic.LevelObjects
@@ -16,16 +17,16 @@ namespace Buildistic.LevelObjects
         {
             // A failed TryParse leaves 0 in the field, so defaults of 100 health and 1 mass are
             // put back when the attribute is missing or unreadable.
-            if (!Single.TryParse(elem.GetAttribute("health"), out health)) health = 100.0f;
-            if (!Single.TryParse(elem.GetAttribute("mass"), out mass)) mass = 1.0f;
+            if (!Single.TryParse(elem.GetAttribute("health"), NumberStyles.Float, CultureInfo.InvariantCulture, out health)) health = 100.0f;
+            if (!Single.TryParse(elem.GetAttribute("mass"), NumberStyles.Float, CultureInfo.InvariantCulture, out mass)) mass = 1.0f;
         }
 		
         public override void WriteXML(XmlNode node)
         {
             XmlElement elem = node.OwnerDocument.CreateElement("Ball");
             base.WriteXmlAttributes(elem);
-            elem.SetAttribute("health", health.ToString());
-            elem.SetAttribute("mass", mass.ToString());
+            elem.SetAttribute("health", health.ToString(CultureInfo.InvariantCulture));
+            elem.SetAttribute("mass", mass.ToString(CultureInfo.InvariantCulture));
             node.AppendChild(elem);
         }
 		
@@ -49,7 +50,7 @@ namespace Buildistic.LevelObjects
         public DeadBall(XmlElement elem): base(elem, HeightEnum.Z_ABOVE, Buildistic.Properties.Resources.DeadBall, 3.0f)
         {
             // Restores the default mass of 1 after a failed parse, which would otherwise leave 0.
-            if (!Single.TryParse(elem.GetAttribute("mass"), out mass)) mass = 1.0f;
+            if (!Single.TryParse(elem.GetAttribute("mass"), NumberStyles.Float, CultureInfo.InvariantCulture, out mass)) mass = 1.0f;
         }
 		
         public override void WriteXML(XmlNode node)
@@ -57,7 +58,7 @@ namespace Buildistic.LevelObjects
             XmlElement elem = node.OwnerDocument.CreateElement("DeadBall");
             base.WriteXmlAttributes(elem);
             // DeadBall stores only mass; it has no health attribute, unlike Ball.
-            elem.SetAttribute("mass", mass.ToString());
+            elem.SetAttribute("mass", mass.ToString(CultureInfo.InvariantCulture));
             node.AppendChild(elem);
         }
 		

@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using System.ComponentModel;
+using System.Globalization;
 
 
 namespace Buildistic.LevelObjects
@@ -13,16 +14,16 @@ namespace Buildistic.LevelObjects
         {
             // TryParse writes 0 to the out field on failure, so the default must be restored here;
             // a missing or malformed attribute reads as 3.0.
-            if (!Single.TryParse(elem.GetAttribute("mass"), out mass)) mass = 3.0f;
-			if (!Single.TryParse(elem.GetAttribute("initialAngle"), out initialAng)) initialAng = 0;
+            if (!Single.TryParse(elem.GetAttribute("mass"), NumberStyles.Float, CultureInfo.InvariantCulture, out mass)) mass = 3.0f;
+			if (!Single.TryParse(elem.GetAttribute("initialAngle"), NumberStyles.Float, CultureInfo.InvariantCulture, out initialAng)) initialAng = 0;
         }
         public override void WriteXML(XmlNode node)
         {
             XmlElement elem = node.OwnerDocument.CreateElement("HingedDoor");
             base.WriteXmlAttributes(elem);
-            // Written with the current culture's format, which the TryParse on load also uses.
-            elem.SetAttribute("mass", mass.ToString());
-			elem.SetAttribute("initialAngle", initialAng.ToString());
+            // Written in the invariant culture, which the TryParse on load also uses.
+            elem.SetAttribute("mass", mass.ToString(CultureInfo.InvariantCulture));
+			elem.SetAttribute("initialAngle", initialAng.ToString(CultureInfo.InvariantCulture));
             node.AppendChild(elem);
         }
 		

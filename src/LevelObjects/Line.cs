@@ -4,6 +4,7 @@ using System.Xml;
 using System.Drawing;
 using Buildistic.R_Tree;
 using System.ComponentModel;
+using System.Globalization;
 
 namespace Buildistic.LevelObjects
 {
@@ -46,11 +47,11 @@ namespace Buildistic.LevelObjects
             messages = new List<Message>();
 
             // A missing attribute reads as an empty string, so TryParse fails and the default is
-            // used. Numbers are parsed with the current culture, matching how they are written
+            // used. Numbers are parsed in the invariant culture, matching how they are written
             // back with ToString.
-            if (!float.TryParse(elem.GetAttribute("x"), out float pos_x))
+            if (!float.TryParse(elem.GetAttribute("x"), NumberStyles.Float, CultureInfo.InvariantCulture, out float pos_x))
                 pos_x = 0.0f;
-            if (!float.TryParse(elem.GetAttribute("y"), out float pos_y))
+            if (!float.TryParse(elem.GetAttribute("y"), NumberStyles.Float, CultureInfo.InvariantCulture, out float pos_y))
                 pos_y = 0.0f;
             pos = new PointF(pos_x, pos_y);
 
@@ -92,8 +93,8 @@ namespace Buildistic.LevelObjects
         protected virtual void WriteXmlAttributes(XmlElement elem)
         {
             elem.SetAttribute("name", this.name);
-            elem.SetAttribute("x", this.pos.X.ToString());
-            elem.SetAttribute("y", this.pos.Y.ToString());
+            elem.SetAttribute("x", this.pos.X.ToString(CultureInfo.InvariantCulture));
+            elem.SetAttribute("y", this.pos.Y.ToString(CultureInfo.InvariantCulture));
 
             elem.SetAttribute("z-height", ((int)this.height).ToString());
 
@@ -177,7 +178,7 @@ namespace Buildistic.LevelObjects
         public RadiusObject(XmlElement elem, HeightEnum defaultHeight, Bitmap bmp, float defaultRadius)
             : base(elem, defaultHeight, bmp)
         {
-            if (!float.TryParse(elem.GetAttribute("radius"), out radius))
+            if (!float.TryParse(elem.GetAttribute("radius"), NumberStyles.Float, CultureInfo.InvariantCulture, out radius))
                 radius = defaultRadius;
 
             //this was originally set by the parent constructor
@@ -191,7 +192,7 @@ namespace Buildistic.LevelObjects
         {
             base.WriteXmlAttributes(elem);
 
-            elem.SetAttribute("radius", this.radius.ToString());
+            elem.SetAttribute("radius", this.radius.ToString(CultureInfo.InvariantCulture));
         }
 
         public override void draw(Graphics gfx)
@@ -263,7 +264,7 @@ namespace Buildistic.LevelObjects
             global::Buildistic.Properties.Resources.Goal, 3.0f)
 		{
 			// Without a quota attribute, the goal requires 80% of balls.
-			if(!float.TryParse(elem.GetAttribute("quota"), out this.quota))
+			if(!float.TryParse(elem.GetAttribute("quota"), NumberStyles.Float, CultureInfo.InvariantCulture, out this.quota))
 				this.quota = 0.8f;
 		}
 		
@@ -277,7 +278,7 @@ namespace Buildistic.LevelObjects
 			
 			base.WriteXmlAttributes(elem);
 			
-			elem.SetAttribute("quota", this.quota.ToString());
+			elem.SetAttribute("quota", this.quota.ToString(CultureInfo.InvariantCulture));
 			
 			node.AppendChild(elem);
 		}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Xml;
+using System.Globalization;
 using Res = Buildistic.Properties.Resources;
 
 namespace Buildistic.LevelObjects
@@ -99,8 +100,8 @@ namespace Buildistic.LevelObjects
 			XmlDocument doc = new XmlDocument();
 			XmlElement xmlElement = doc.CreateElement(type);
 			xmlElement.SetAttribute("name", name);
-			xmlElement.SetAttribute("x", loc.X.ToString());
-			xmlElement.SetAttribute("y", loc.Y.ToString());
+			xmlElement.SetAttribute("x", loc.X.ToString(CultureInfo.InvariantCulture));
+			xmlElement.SetAttribute("y", loc.Y.ToString(CultureInfo.InvariantCulture));
 			return ObjectFactory.Create(xmlElement);
 		}
 	}

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Xml;
+using System.Globalization;
 using Res = Buildistic.Properties.Resources;
 
 namespace Buildistic.LevelObjects
@@ -25,7 +26,7 @@ namespace Buildistic.LevelObjects
         public RevGravBumper(XmlElement elem) :
             base(elem, LevelObject.HeightEnum.Z_BELOW, Res.RevGravBumper, 3.0f)
         {
-            if (!float.TryParse(elem.GetAttribute("force"), out force))
+            if (!float.TryParse(elem.GetAttribute("force"), NumberStyles.Float, CultureInfo.InvariantCulture, out force))
             {
                 force = 100;
             }
@@ -39,7 +40,7 @@ namespace Buildistic.LevelObjects
             
             base.WriteXmlAttributes(elem);
             
-            elem.SetAttribute("force", force.ToString());
+            elem.SetAttribute("force", force.ToString(CultureInfo.InvariantCulture));
 
             node.AppendChild(elem);
         }

@@ -2,6 +2,7 @@ using System.Xml;
 using System.ComponentModel;
 using Buildistic.Properties;
 using System.Windows.Forms.Design;
+using System.Globalization;
 
 namespace Buildistic.LevelObjects
 {
@@ -18,7 +19,7 @@ namespace Buildistic.LevelObjects
             : base(elem, HeightEnum.Z_BELOW, Resources.SpawnerBumper, 3f)
         {
             // A missing or non-numeric force falls back to 100.
-            if (!float.TryParse(elem.GetAttribute("force"), out force))
+            if (!float.TryParse(elem.GetAttribute("force"), NumberStyles.Float, CultureInfo.InvariantCulture, out force))
             {
                 force = 100f;
             }
@@ -35,7 +36,7 @@ namespace Buildistic.LevelObjects
         {
             XmlElement elem = node.OwnerDocument.CreateElement("SpawnerBumper");
             base.WriteXmlAttributes(elem);
-            elem.SetAttribute("force", force.ToString());
+            elem.SetAttribute("force", force.ToString(CultureInfo.InvariantCulture));
             // Stored under "count", while the grid shows the same value as SpawnCount.
             elem.SetAttribute("count", count.ToString());
             node.AppendChild(elem);

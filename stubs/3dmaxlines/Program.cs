@@ -1,10 +1,11 @@
 // Small replacement for 3dmaxlines.exe, the outside converter that Track starts on a .3DS track
 // model. It reads the model's chunks (main 0x4D4D > editor 0x3D3D > object 0x4000 > triangle mesh
 // 0x4100 > vertex list 0x4110 and face list 0x4120; every other chunk is skipped by its length)
-// and prints each edge of each face once as "x0 y0 x1 y1", the line format Track.readTrackFile
-// reads.
+// and prints each edge of each face once as "x0 y0 x1 y1", with a dot as the decimal separator,
+// the line format Track.readTrackFile reads.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 
 static class Program
@@ -88,7 +89,7 @@ static class Program
     {
         if (written.Add(Math.Min(a, b) * 65536 + Math.Max(a, b)))
         {
-            Console.WriteLine(verts[a, 0] + " " + verts[a, 1] + " " + verts[b, 0] + " " + verts[b, 1]);
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3}", verts[a, 0], verts[a, 1], verts[b, 0], verts[b, 1]));
         }
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
+using System.Threading;
 using System.Windows.Forms;
 using Buildistic.LevelObjects;
 using Buildistic.R_Tree;
@@ -125,6 +127,35 @@ namespace Buildistic.Tests
             Assert.Throws<Exception>(() => c.ConvertFrom("3"));
             Assert.Throws<Exception>(() => c.ConvertFrom("a, b"));
             Assert.Throws<Exception>(() => c.ConvertTo(new PointF(), typeof(PointF)));
+        }
+
+        [Fact]
+        public void LevelNumbersReadTheSameUnderADecimalCommaCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Global.levelEditor.loadLevel(File("c.lvl", "<BallisticLevel><Tracks><Track name='t' x='1.5' collisionModel='" +
+                    File("t.txt", "0 0 0.5 0") + "' /></Tracks><Objects><Turbine x='2.5' speed='0.5' /></Objects></BallisticLevel>"));
+                LevelObjects.Turbine turbine = (LevelObjects.Turbine)Objects()[0];
+                Assert.Equal(new[] { 1.5f, 0.5f, 2.5f, 0.5f }, new[] { level.Tracks[0].Offset_X, Segments(level.Tracks[0])[0][1].X, turbine.Location.X, turbine.speed });
+
+                string path = System.IO.Path.Combine(dir, "c2.lvl");
+                Global.levelEditor.saveLevel(path);
+                Assert.Contains("<Turbine name=\"\" x=\"2.5\" y=\"0\" z-height=\"0\" radius=\"10\" speed=\"0.5\" />", System.IO.File.ReadAllText(path));
+
+                Global.levelEditor.loadLevel(File("c.old", "peg p 1.5 2 3\n"));
+                Assert.Equal(1.5f, Objects()[0].Location.X);
+
+                PointFConverter c = new PointFConverter();
+                Assert.Equal("3.5, -4", c.ConvertTo(new PointF(3.5f, -4), typeof(string)));
+                Assert.Equal(new PointF(3.5f, 4), c.ConvertFrom("3.5, 4"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]
