@@ -247,7 +247,7 @@ namespace Buildistic
                             newSibling.children[newSibling.size++] = newList[i];
                             newSibling.rect = newSibling.rect.unionWith(newList[i].rect);
                         }
-                        else if (newSibling.size == totalsize)
+                        else if (newSibling.size == totalsize - halfsize)
                         {
                             children[size++] = newList[i];
                             rect = rect.unionWith(newList[i].rect);

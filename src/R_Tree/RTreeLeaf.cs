@@ -72,7 +72,7 @@ namespace Buildistic.R_Tree
 		/// </summary>
 		protected RTreeLeaf doSplit(RElement newObj)
 		{
-			// num is the minimum share per node; e.g. with size 4, num2 is 5 and num is 3.
+			// num is the minimum share per node; e.g. with size 4, num2 is 5 and num is 2.
 			int num = (this.size + 1) / 2;
 			int num2 = this.size + 1;
 			RElement[] array = new RElement[num2];
@@ -108,8 +108,8 @@ namespace Buildistic.R_Tree
 			{
 				if (array[j] != null)
 				{
-					// Once this leaf holds num2 - num entries, the rest go to the new leaf so it
-					// reaches at least num.
+					// Once either leaf holds num2 - num entries, the rest go to the other one, so
+					// neither ends up with fewer than num.
 					if (this.size == num2 - num)
 					{
 						rTreeLeaf.data[rTreeLeaf.size++] = array[j];
@@ -117,7 +117,7 @@ namespace Buildistic.R_Tree
 					}
 					else
 					{
-						if (rTreeLeaf.size == num2)
+						if (rTreeLeaf.size == num2 - num)
 						{
 							this.data[this.size++] = array[j];
 							this.rect = this.rect.unionWith(array[j].rect);

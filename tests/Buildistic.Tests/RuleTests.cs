@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Buildistic.LevelObjects;
@@ -50,6 +51,21 @@ namespace Buildistic.Tests
             Assert.Equal(100, rest.Count);
             Assert.DoesNotContain(boxes[0], rest);
             Assert.Contains(boxes[199], rest);
+
+            // A split leaves each half at least half full, even where area growth favours one.
+            RTreeLeaf leaf = new RTreeLeaf();
+            RTreeNode node = new RTreeNode();
+            for (int i = 0; i < 8; i++)
+            {
+                leaf.insert(new Box(i == 0 ? 0 : 10 + i, 0));
+                node.children[node.size++] = new RTreeLeaf();
+                node.children[i].insert(new Box(i == 0 ? 0 : 10 + i, 0));
+            }
+            GenericNode far = new RTreeLeaf();
+            far.insert(new Box(1000, 0));
+            GenericNode newLeaf = leaf.insert(new Box(1000, 0));
+            GenericNode newNode = (GenericNode)typeof(RTreeNode).GetMethod("doSplit", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(node, new object[] { far });
+            Assert.Equal(new[] { 4, 5, 4, 5 }, new[] { leaf.size, newLeaf.size, node.size, newNode.size });
         }
 
         [Fact]
