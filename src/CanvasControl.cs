@@ -167,6 +167,8 @@ namespace Buildistic {
 			int height = ( img.Height * 5 / 4 );
 
 			e.Graphics.DrawImage( img, Width / 2 - width / 2, Height / 2 - height / 2, width, height );
+			// Each read of the resource makes a new image, so this one is released here.
+			img.Dispose();
 
 			// This transform order must match worldToScreenX/Y, and the negative Y scale flips the
 			// axis. The logo is drawn before it so it stays fixed on screen.
@@ -216,6 +218,7 @@ namespace Buildistic {
 		}
 
 		protected override void OnResize( EventArgs e ) {
+			base.OnResize( e );
 			// Repaint at once, because the layout is centred on the current size.
 			Refresh();
 		}

@@ -96,9 +96,9 @@ namespace Buildistic
             XmlElement xmlElement4 = (XmlElement)xmlElement.SelectSingleNode("Objects");
             if (xmlElement4 != null)
             {
-                // Every child of Objects is cast to XmlElement, so a comment or text node there
-                // throws InvalidCastException.
-                foreach (XmlNode childNode in xmlElement4.ChildNodes)
+                // Only the element children of Objects are read, so a comment or text node there
+                // is skipped.
+                foreach (XmlNode childNode in xmlElement4.SelectNodes("*"))
                 {
                     Buildistic.LevelObjects.LevelObject levelObject = Buildistic.LevelObjects.ObjectFactory.Create((XmlElement)childNode);
                     // Unknown element names are reported and skipped, and loading continues with
@@ -155,11 +155,13 @@ namespace Buildistic
         /// </summary>
         public void loadFromFileOLD(string levelFile)
         {
-            // The reader is closed only on normal completion; a thrown parse error leaves it open.
+            // The reader is closed on normal completion and before a parse error is thrown.
             StreamReader streamReader = new StreamReader(levelFile);
             this.tracks = new List<Track>();
             this.objects = new List<Buildistic.LevelObjects.LevelObject>();
             this.rTree = new RTree();
+            this.attrib.name = "UnnamedLevel";
+            this.attrib.desc = "";
             // num counts physical lines, including skipped ones, so error messages match the line
             // a text editor shows.
             int num = 0;
@@ -209,6 +211,7 @@ namespace Buildistic
                     {
                         // Wraps any parse or index error with the file name and line number; the
                         // original exception type is lost.
+                        streamReader.Close();
                         throw new Exception(String.Concat(new object[] { "Line ", num, " of '", levelFile, "': ", exception.Message }));
                     }
                 }

@@ -35,6 +35,8 @@ namespace Buildistic
         /// </summary>
         private bool isDrag;
 
+        // The pan cursor, made once from its resource and reused
+        private Cursor panCursor;
 
 
         /////////////
@@ -534,8 +536,6 @@ namespace Buildistic
                             // Exits are looked up by name on every redraw, so renaming an exit
                             // updates the links right away.
                             List<LevelObjects.LevelObject> foundExits = theLevel.findObjectsByName(exLoc.Name);
-                            // This pen, and the red one below, are never disposed, unlike the
-                            // selection pens.
                             Pen p = new Pen(Color.LightGray, 3);
                             if (foundExits.Count > 0)
                             {
@@ -558,6 +558,7 @@ namespace Buildistic
                             {
                                 noExit = true;
                             }
+                            p.Dispose();
 
                             // Flash teleporter ring
                             if (noExit)
@@ -566,6 +567,7 @@ namespace Buildistic
                                 // The red ring is 2 units bigger than the object's box on every
                                 // side, so it shows around the object instead of on its edge.
                                 gfx.DrawEllipse(fp, (float)obj.rect.left-2, (float)obj.rect.top-2, (float)obj.rect.width()+4, (float)obj.rect.height()+4);
+                                fp.Dispose();
                             }
                         }
                     }
@@ -628,8 +630,12 @@ namespace Buildistic
             else if ((Global.canvas.mouseButtons[2]) || (Global.toolGroup.selected == ToolEnum.PAN))
             {
                 // The stream is passed to the Cursor constructor and is not disposed here.
-                MemoryStream stm = new MemoryStream(Properties.Resources.PanCursor);
-                Global.canvas.Cursor = new Cursor(stm);
+                if (panCursor == null)
+                {
+                    MemoryStream stm = new MemoryStream(Properties.Resources.PanCursor);
+                    panCursor = new Cursor(stm);
+                }
+                Global.canvas.Cursor = panCursor;
             }
             else if (Global.toolGroup.selected == ToolEnum.SELECT_AND_MOVE)
             {
@@ -864,7 +870,7 @@ namespace Buildistic
                 }
 
                 int nBad = 0;
-                foreach (XmlNode node in objs.ChildNodes)
+                foreach (XmlNode node in objs.SelectNodes("*"))
                 {
                     // The factory returns null for elements it cannot use; those are counted in
                     // nBad but not reported.

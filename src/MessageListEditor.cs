@@ -50,6 +50,8 @@ namespace Buildistic
             }
             finally
             {
+                if (dlg != null)
+                    dlg.Dispose();
                 dlg = null;
             }
             return value;

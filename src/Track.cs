@@ -93,6 +93,12 @@ namespace Buildistic
                     MessageBox.Show("FAILED reading 3DS track file: " + e.Message);
                     return;
                 }
+                finally
+                {
+                    // Disposing also closes this side of the output pipe, so a converter still
+                    // writing after a read error stops.
+                    converter.Dispose();
+                }
 
                 // An empty result is only warned about and still counts as loaded.
                 if (segments.Count == 0)
@@ -111,9 +117,10 @@ namespace Buildistic
 
                 try
                 {
-                    StreamReader reader = new StreamReader(trackfile);
-                    readTrackFile(reader);
-                    reader.Close();
+                    using (StreamReader reader = new StreamReader(trackfile))
+                    {
+                        readTrackFile(reader);
+                    }
                 }
                 catch (Exception e)
                 {

@@ -583,6 +583,7 @@ namespace Buildistic
                 // Nothing will read the temp level if the game never started, so it is removed
                 // here.
                 File.Delete(levelFile);
+                myPro.Dispose();
 
                 return;
             }
@@ -592,6 +593,7 @@ namespace Buildistic
             this.WindowState = FormWindowState.Minimized;
 
             myPro.WaitForExit();
+            myPro.Dispose();
 
             this.WindowState = FormWindowState.Normal;
             this.BringToFront();
@@ -675,6 +677,7 @@ namespace Buildistic
         {
             frmHelp f = new frmHelp();
             f.ShowDialog();
+            f.Dispose();
         }
 
         private void btnHelp_Click(object sender, EventArgs e)
@@ -687,6 +690,7 @@ namespace Buildistic
         {
             frmAbout f = new frmAbout();
             f.ShowDialog();
+            f.Dispose();
         }
     }
 }
