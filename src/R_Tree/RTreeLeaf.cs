@@ -72,78 +72,79 @@ namespace Buildistic.R_Tree
 		/// </summary>
 		protected RTreeLeaf doSplit(RElement newObj)
 		{
-			// num is the minimum share per node; e.g. with size 4, num2 is 5 and num is 2.
-			int num = (this.size + 1) / 2;
-			int num2 = this.size + 1;
-			RElement[] array = new RElement[num2];
-			Array.Copy(this.data, array, this.size);
-			array[this.size] = newObj;
-			int num3 = 0;
-			int num4 = 1;
-			double num5 = -1.0;
+			// halfsize is the minimum share per node; e.g. with size 4, totalsize is 5 and halfsize
+			// is 2.
+			int halfsize = (this.size + 1) / 2;
+			int totalsize = this.size + 1;
+			RElement[] newList = new RElement[totalsize];
+			Array.Copy(this.data, newList, this.size);
+			newList[this.size] = newObj;
+			int first = 0;
+			int other = 1;
+			double bestDist = -1.0;
 			// This pair search is quadratic in the node size.
-			for (int i = 0; i < num2; i++)
+			for (int i = 0; i < totalsize; i++)
 			{
-				for (int j = i + 1; j < num2; j++)
+				for (int j = i + 1; j < totalsize; j++)
 				{
-					double num6 = array[i].rect.distanceFrom(array[j].rect);
-					if (num6 > num5)
+					double dist = newList[i].rect.distanceFrom(newList[j].rect);
+					if (dist > bestDist)
 					{
-						num5 = num6;
-						num3 = i;
-						num4 = j;
+						bestDist = dist;
+						first = i;
+						other = j;
 					}
 				}
 			}
-			RTreeLeaf rTreeLeaf = new RTreeLeaf();
-			rTreeLeaf.data[0] = array[num3];
-			rTreeLeaf.size = 1;
-			rTreeLeaf.rect = rTreeLeaf.data[0].rect;
-			array[num3] = null;
-			this.data[0] = array[num4];
+			RTreeLeaf newSibling = new RTreeLeaf();
+			newSibling.data[0] = newList[first];
+			newSibling.size = 1;
+			newSibling.rect = newSibling.data[0].rect;
+			newList[first] = null;
+			this.data[0] = newList[other];
 			this.size = 1;
 			this.rect = this.data[0].rect;
-			array[num4] = null;
-			for (int j = 0; j < num2; j++)
+			newList[other] = null;
+			for (int j = 0; j < totalsize; j++)
 			{
-				if (array[j] != null)
+				if (newList[j] != null)
 				{
-					// Once either leaf holds num2 - num entries, the rest go to the other one, so
-					// neither ends up with fewer than num.
-					if (this.size == num2 - num)
+					// Once either leaf holds totalsize - halfsize entries, the rest go to the other one,
+					// so neither ends up with fewer than halfsize.
+					if (this.size == totalsize - halfsize)
 					{
-						rTreeLeaf.data[rTreeLeaf.size++] = array[j];
-						rTreeLeaf.rect = rTreeLeaf.rect.unionWith(array[j].rect);
+						newSibling.data[newSibling.size++] = newList[j];
+						newSibling.rect = newSibling.rect.unionWith(newList[j].rect);
 					}
 					else
 					{
-						if (rTreeLeaf.size == num2 - num)
+						if (newSibling.size == totalsize - halfsize)
 						{
-							this.data[this.size++] = array[j];
-							this.rect = this.rect.unionWith(array[j].rect);
+							this.data[this.size++] = newList[j];
+							this.rect = this.rect.unionWith(newList[j].rect);
 						}
 						else
 						{
-							Rect rect = this.rect.unionWith(array[j].rect);
-							double num7 = rect.area() - this.rect.area();
-							Rect rect2 = rTreeLeaf.rect.unionWith(array[j].rect);
-							double num8 = rect2.area() - rTreeLeaf.rect.area();
+							Rect thisExpansion = this.rect.unionWith(newList[j].rect);
+							double firstExp = thisExpansion.area() - this.rect.area();
+							Rect otherExpansion = newSibling.rect.unionWith(newList[j].rect);
+							double secondExp = otherExpansion.area() - newSibling.rect.area();
 							// Ties go to this leaf.
-							if (num7 > num8)
+							if (firstExp > secondExp)
 							{
-								rTreeLeaf.data[rTreeLeaf.size++] = array[j];
-								rTreeLeaf.rect = rect2;
+								newSibling.data[newSibling.size++] = newList[j];
+								newSibling.rect = otherExpansion;
 							}
 							else
 							{
-								this.data[this.size++] = array[j];
-								this.rect = rect;
+								this.data[this.size++] = newList[j];
+								this.rect = thisExpansion;
 							}
 						}
 					}
 				}
 			}
-			return rTreeLeaf;
+			return newSibling;
 		}
 	}
 }
