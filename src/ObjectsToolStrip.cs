@@ -43,11 +43,11 @@ namespace Buildistic
         {
             add
             {
-                stateChanged = (StateChangedDelegate)Delegate.Combine(stateChanged, value);
+                stateChanged += value;
             }
             remove
             {
-                stateChanged = (StateChangedDelegate)Delegate.Remove(stateChanged, value);
+                stateChanged -= value;
             }
         }
 
@@ -55,11 +55,11 @@ namespace Buildistic
         {
             add
             {
-                onSelect = (OnSelectDelegate)Delegate.Combine(onSelect, value);
+                onSelect += value;
             }
             remove
             {
-                onSelect = (OnSelectDelegate)Delegate.Remove(onSelect, value);
+                onSelect -= value;
             }
         }
 
@@ -133,7 +133,7 @@ namespace Buildistic
             ToolStripButton toolStripButton = (ToolStripButton)sender;
             // The Tag was set from ObjInfo.type, which is a string, so this cast holds for every
             // button added by the constructor.
-            string obj = (string)toolStripButton.Tag;
+            string type = (string)toolStripButton.Tag;
             // Only one button stays checked: the previous one is unchecked when this toolbar was
             // already the active tool.
             if (this.isSelected)
@@ -155,7 +155,7 @@ namespace Buildistic
             this.selObj.Checked = true;
             if (this.stateChanged != null)
             {
-                this.stateChanged(obj);
+                this.stateChanged(type);
             }
         }
 

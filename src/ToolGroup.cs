@@ -8,18 +8,18 @@ namespace Buildistic
     /// </summary>
     public class ToolGroup
     {
-        private event OnToolChangedDelegate f;
+        private event OnToolChangedDelegate onToolChanged;
         SortedDictionary<ToolEnum, ISelectableTool> group;
         ToolEnum curTool;
         public event OnToolChangedDelegate OnToolChanged
         {
             add
             {
-                f += value;
+                onToolChanged += value;
             }
             remove
             {
-                f -= value;
+                onToolChanged -= value;
             }
         }
 
@@ -70,8 +70,8 @@ namespace Buildistic
         {
             group[curTool].DeselectTool();
             curTool = tool;
-            if (f != null)
-                f(curTool);
+            if (onToolChanged != null)
+                onToolChanged(curTool);
         }
 
         /// <summary>
@@ -83,8 +83,8 @@ namespace Buildistic
             group[curTool].DeselectTool();
             curTool = tool;
             group[curTool].SelectTool();
-            if (f != null)
-                f(curTool);
+            if (onToolChanged != null)
+                onToolChanged(curTool);
         }
 
         public ToolEnum selected

@@ -18,16 +18,16 @@ namespace Buildistic
             btn.Click += new EventHandler(btn_Click);
         }
 
-        private event OnSelectDelegate d;
+        private event OnSelectDelegate onSelect;
         public event OnSelectDelegate OnSelect
         {
             add
             {
-                d += value;
+                onSelect += value;
             }
             remove
             {
-                d -= value;
+                onSelect -= value;
             }
         }
         public void DeselectTool()
@@ -47,9 +47,9 @@ namespace Buildistic
             if (!btn.Checked)
             {
                 btn.Checked = true;
-                if (d != null)
+                if (onSelect != null)
                 {
-                    d(tool);
+                    onSelect(tool);
                 }
             }
         }
