@@ -1,3 +1,4 @@
+using Buildistic.LevelObjects;
 using Buildistic.R_Tree;
 using System;
 using System.Collections.Generic;
@@ -20,14 +21,14 @@ namespace Buildistic
 
         private List<Track> tracks;
         
-        private List<Buildistic.LevelObjects.LevelObject> objects;
+        private List<LevelObject> objects;
         
         private RTree rTree;
         
         public Level()
         {
             this.tracks = new List<Track>();
-            this.objects = new List<Buildistic.LevelObjects.LevelObject>();
+            this.objects = new List<LevelObject>();
             this.rTree = new RTree();
             this.attrib.name = "UnnamedLevel";
             this.attrib.desc = "";
@@ -48,59 +49,58 @@ namespace Buildistic
             xml.Load(levelFile);
             // Parsing happens before any state is reset, so a malformed file or a wrong root
             // element leaves the current level untouched.
-            XmlElement xmlElement = (XmlElement)xml.SelectSingleNode("BallisticLevel");
-            if (xmlElement == null)
+            XmlElement levelElem = (XmlElement)xml.SelectSingleNode("BallisticLevel");
+            if (levelElem == null)
             {
                 throw new Exception("Not a valid level file! <BallisticLevel> tag not found!");
             }
             // From here the current contents are replaced; a later exception leaves a partly
             // loaded level.
             this.tracks = new List<Track>();
-            this.objects = new List<Buildistic.LevelObjects.LevelObject>();
+            this.objects = new List<LevelObject>();
             this.rTree = new RTree();
             this.attrib.name = "UnnamedLevel";
             this.attrib.desc = "";
-            XmlElement xmlElement1 = (XmlElement)xmlElement.SelectSingleNode("LevelInfo");
-            if (xmlElement1 != null)
+            XmlElement infoElem = (XmlElement)levelElem.SelectSingleNode("LevelInfo");
+            if (infoElem != null)
             {
-                this.attrib.name = xmlElement1.GetAttribute("name");
-                this.attrib.desc = xmlElement1.GetAttribute("description");
+                this.attrib.name = infoElem.GetAttribute("name");
+                this.attrib.desc = infoElem.GetAttribute("description");
             }
-            XmlElement xmlElement2 = (XmlElement)xmlElement.SelectSingleNode("Tracks");
-            if (xmlElement2 != null)
+            XmlElement tracksElem = (XmlElement)levelElem.SelectSingleNode("Tracks");
+            if (tracksElem != null)
             {
                 // One struct is reused for every track; Track receives a struct copy, so
                 // overwriting the fields for the next track does not affect earlier ones.
                 TrackAttributes trackAttribute = new TrackAttributes();
-                XmlNodeList xmlNodeLists = xmlElement2.SelectNodes("Track");
-                foreach (XmlNode xmlNode in xmlNodeLists)
+                foreach (XmlNode trackNode in tracksElem.SelectNodes("Track"))
                 {
-                    XmlElement xmlElement3 = (XmlElement)xmlNode;
-                    trackAttribute.name = xmlElement3.GetAttribute("name");
+                    XmlElement trackElem = (XmlElement)trackNode;
+                    trackAttribute.name = trackElem.GetAttribute("name");
                     // A missing or non-numeric coordinate loads as 0 instead of failing the whole
                     // file. Numbers are read and written in the invariant culture, so a file
                     // reads the same on every machine.
-                    if (!Single.TryParse(xmlElement3.GetAttribute("x"), NumberStyles.Float, CultureInfo.InvariantCulture, out trackAttribute.x))
+                    if (!Single.TryParse(trackElem.GetAttribute("x"), NumberStyles.Float, CultureInfo.InvariantCulture, out trackAttribute.x))
                     {
                         trackAttribute.x = 0f;
                     }
-                    if (!Single.TryParse(xmlElement3.GetAttribute("y"), NumberStyles.Float, CultureInfo.InvariantCulture, out trackAttribute.y))
+                    if (!Single.TryParse(trackElem.GetAttribute("y"), NumberStyles.Float, CultureInfo.InvariantCulture, out trackAttribute.y))
                     {
                         trackAttribute.y = 0f;
                     }
-                    trackAttribute.collision_model = xmlElement3.GetAttribute("collisionModel");
-                    trackAttribute.render_model = xmlElement3.GetAttribute("renderModel");
+                    trackAttribute.collision_model = trackElem.GetAttribute("collisionModel");
+                    trackAttribute.render_model = trackElem.GetAttribute("renderModel");
                     this.addTrack(new Track(trackAttribute));
                 }
             }
-            XmlElement xmlElement4 = (XmlElement)xmlElement.SelectSingleNode("Objects");
-            if (xmlElement4 != null)
+            XmlElement objectsElem = (XmlElement)levelElem.SelectSingleNode("Objects");
+            if (objectsElem != null)
             {
                 // Only the element children of Objects are read, so a comment or text node there
                 // is skipped.
-                foreach (XmlNode childNode in xmlElement4.SelectNodes("*"))
+                foreach (XmlNode childNode in objectsElem.SelectNodes("*"))
                 {
-                    Buildistic.LevelObjects.LevelObject levelObject = Buildistic.LevelObjects.ObjectFactory.Create((XmlElement)childNode);
+                    LevelObject levelObject = ObjectFactory.Create((XmlElement)childNode);
                     // Unknown element names are reported and skipped, and loading continues with
                     // the next object.
                     if (levelObject != null)
@@ -122,29 +122,29 @@ namespace Buildistic
         public void saveToFile(string levelFile)
         {
             XmlDocument xmlDocument = new XmlDocument();
-            XmlElement xmlElement = xmlDocument.CreateElement("BallisticLevel");
-            xmlDocument.AppendChild(xmlElement);
-            XmlElement xmlElement1 = xmlDocument.CreateElement("LevelInfo");
-            xmlElement1.SetAttribute("name", this.attrib.name);
-            xmlElement1.SetAttribute("description", this.attrib.desc);
-            xmlElement.AppendChild(xmlElement1);
-            XmlElement xmlElement2 = xmlDocument.CreateElement("Tracks");
-            xmlElement.AppendChild(xmlElement2);
+            XmlElement levelElem = xmlDocument.CreateElement("BallisticLevel");
+            xmlDocument.AppendChild(levelElem);
+            XmlElement infoElem = xmlDocument.CreateElement("LevelInfo");
+            infoElem.SetAttribute("name", this.attrib.name);
+            infoElem.SetAttribute("description", this.attrib.desc);
+            levelElem.AppendChild(infoElem);
+            XmlElement tracksElem = xmlDocument.CreateElement("Tracks");
+            levelElem.AppendChild(tracksElem);
             foreach (Track track in this.tracks)
             {
-                XmlElement xmlElement3 = xmlDocument.CreateElement("Track");
-                xmlElement3.SetAttribute("name", track.Name);
-                xmlElement3.SetAttribute("x", track.Offset_X.ToString(CultureInfo.InvariantCulture));
-                xmlElement3.SetAttribute("y", track.Offset_Y.ToString(CultureInfo.InvariantCulture));
-                xmlElement3.SetAttribute("renderModel", track.Render_model);
-                xmlElement3.SetAttribute("collisionModel", track.Collision_Model);
-                xmlElement2.AppendChild(xmlElement3);
+                XmlElement trackElem = xmlDocument.CreateElement("Track");
+                trackElem.SetAttribute("name", track.Name);
+                trackElem.SetAttribute("x", track.Offset_X.ToString(CultureInfo.InvariantCulture));
+                trackElem.SetAttribute("y", track.Offset_Y.ToString(CultureInfo.InvariantCulture));
+                trackElem.SetAttribute("renderModel", track.Render_model);
+                trackElem.SetAttribute("collisionModel", track.Collision_Model);
+                tracksElem.AppendChild(trackElem);
             }
-            XmlElement xmlElement4 = xmlDocument.CreateElement("Objects");
-            xmlElement.AppendChild(xmlElement4);
-            foreach (Buildistic.LevelObjects.LevelObject levelObject in this.objects)
+            XmlElement objectsElem = xmlDocument.CreateElement("Objects");
+            levelElem.AppendChild(objectsElem);
+            foreach (LevelObject levelObject in this.objects)
             {
-                levelObject.WriteXML(xmlElement4);
+                levelObject.WriteXML(objectsElem);
             }
             xmlDocument.Save(levelFile);
         }
@@ -158,45 +158,45 @@ namespace Buildistic
             // The reader is closed on normal completion and before a parse error is thrown.
             StreamReader streamReader = new StreamReader(levelFile);
             this.tracks = new List<Track>();
-            this.objects = new List<Buildistic.LevelObjects.LevelObject>();
+            this.objects = new List<LevelObject>();
             this.rTree = new RTree();
             this.attrib.name = "UnnamedLevel";
             this.attrib.desc = "";
-            // num counts physical lines, including skipped ones, so error messages match the line
-            // a text editor shows.
-            int num = 0;
+            // lineNum counts physical lines, including skipped ones, so error messages match the
+            // line a text editor shows.
+            int lineNum = 0;
             while (!streamReader.EndOfStream)
             {
-                string str = streamReader.ReadLine().Trim();
-                num++;
-                if (!(str == "") && !str.StartsWith("//"))
+                string line = streamReader.ReadLine().Trim();
+                lineNum++;
+                if (!(line == "") && !line.StartsWith("//"))
                 {
                     try
                     {
-                        string[] ws = str.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                        string lower = ws[0].ToLower();
+                        string[] fields = line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                        string lower = fields[0].ToLower();
                         if (lower == "lvlinfo")
                         {
                             // The name is everything after the keyword, leading whitespace
                             // included, so it may hold spaces.
-                            this.attrib.name = str.Substring(lower.Length);
+                            this.attrib.name = line.Substring(lower.Length);
                         }
                         else if (lower == "track")
                         {
                             TrackAttributes trackAttribute = new TrackAttributes();
-                            trackAttribute.name = ws[1];
+                            trackAttribute.name = fields[1];
                             // Unlike the XML path, a missing or bad field here throws and aborts
                             // the load with the line number.
-                            trackAttribute.x = Single.Parse(ws[2], CultureInfo.InvariantCulture);
-                            trackAttribute.y = Single.Parse(ws[3], CultureInfo.InvariantCulture);
-                            trackAttribute.collision_model = ws[4];
-                            trackAttribute.render_model = ws[5];
+                            trackAttribute.x = Single.Parse(fields[2], CultureInfo.InvariantCulture);
+                            trackAttribute.y = Single.Parse(fields[3], CultureInfo.InvariantCulture);
+                            trackAttribute.collision_model = fields[4];
+                            trackAttribute.render_model = fields[5];
                             Track track = new Track(trackAttribute);
                             this.addTrack(track);
                         }
                         else
                         {
-                            Buildistic.LevelObjects.LevelObject levelObject = this.createObjectOLD(str);
+                            LevelObject levelObject = this.createObjectOLD(line);
                             if (levelObject != null)
                             {
                                 this.addObject(levelObject);
@@ -212,7 +212,7 @@ namespace Buildistic
                         // Wraps any parse or index error with the file name and line number; the
                         // original exception type is lost.
                         streamReader.Close();
-                        throw new Exception(String.Concat(new object[] { "Line ", num, " of '", levelFile, "': ", exception.Message }));
+                        throw new Exception(String.Concat(new object[] { "Line ", lineNum, " of '", levelFile, "': ", exception.Message }));
                     }
                 }
             }
@@ -222,10 +222,10 @@ namespace Buildistic
         /// <summary>
         /// Field layout: type, name, x, y, then type-specific values starting at index 4.
         /// </summary>
-        public Buildistic.LevelObjects.LevelObject createObjectOLD(string line)
+        public LevelObject createObjectOLD(string line)
         {
-            string[] strArrays = line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-            string lower = strArrays[0].ToLower();
+            string[] fields = line.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            string lower = fields[0].ToLower();
             // Old type names are mapped to the current factory names before creation.
             if (lower == "reversegravitybumper")
             {
@@ -241,90 +241,89 @@ namespace Buildistic
             }
             // The factory builds the object from name and position only; the remaining fields are
             // set below from their fixed positions.
-            Buildistic.LevelObjects.LevelObject pointF = Buildistic.LevelObjects.ObjectFactory.Create(lower, strArrays[1], new PointF(Single.Parse(strArrays[2], CultureInfo.InvariantCulture), Single.Parse(strArrays[3], CultureInfo.InvariantCulture)));
-            if (pointF == null)
+            LevelObject obj = ObjectFactory.Create(lower, fields[1], new PointF(Single.Parse(fields[2], CultureInfo.InvariantCulture), Single.Parse(fields[3], CultureInfo.InvariantCulture)));
+            if (obj == null)
             {
                 return null;
             }
             if (lower == "ball")
             {
-                Buildistic.LevelObjects.Ball ball = (Buildistic.LevelObjects.Ball)pointF;
-                ball.Health = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
-                ball.Mass = Single.Parse(strArrays[5], CultureInfo.InvariantCulture);
-                ball.Radius = Single.Parse(strArrays[6], CultureInfo.InvariantCulture);
+                Ball ball = (Ball)obj;
+                ball.Health = Single.Parse(fields[4], CultureInfo.InvariantCulture);
+                ball.Mass = Single.Parse(fields[5], CultureInfo.InvariantCulture);
+                ball.Radius = Single.Parse(fields[6], CultureInfo.InvariantCulture);
                 return ball;
             }
             if (lower == "deadball")
             {
-                Buildistic.LevelObjects.DeadBall deadBall = (Buildistic.LevelObjects.DeadBall)pointF;
-                deadBall.Mass = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
-                deadBall.Radius = Single.Parse(strArrays[5], CultureInfo.InvariantCulture);
+                DeadBall deadBall = (DeadBall)obj;
+                deadBall.Mass = Single.Parse(fields[4], CultureInfo.InvariantCulture);
+                deadBall.Radius = Single.Parse(fields[5], CultureInfo.InvariantCulture);
                 return deadBall;
             }
             if (lower == "bumper")
             {
-                Buildistic.LevelObjects.Bumper bumper = (Buildistic.LevelObjects.Bumper)pointF;
-                bumper.Force = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
-                bumper.Radius = Single.Parse(strArrays[5], CultureInfo.InvariantCulture);
+                Bumper bumper = (Bumper)obj;
+                bumper.Force = Single.Parse(fields[4], CultureInfo.InvariantCulture);
+                bumper.Radius = Single.Parse(fields[5], CultureInfo.InvariantCulture);
                 return bumper;
             }
             if (lower == "revgravbumper")
             {
-                Buildistic.LevelObjects.RevGravBumper revGravBumper = (Buildistic.LevelObjects.RevGravBumper)pointF;
-                revGravBumper.Force = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
-                revGravBumper.Radius = Single.Parse(strArrays[5], CultureInfo.InvariantCulture);
+                RevGravBumper revGravBumper = (RevGravBumper)obj;
+                revGravBumper.Force = Single.Parse(fields[4], CultureInfo.InvariantCulture);
+                revGravBumper.Radius = Single.Parse(fields[5], CultureInfo.InvariantCulture);
                 return revGravBumper;
             }
             if (lower == "spawnerbumper")
             {
-                Buildistic.LevelObjects.SpawnerBumper spawnerBumper = (Buildistic.LevelObjects.SpawnerBumper)pointF;
-                spawnerBumper.Force = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
-                spawnerBumper.Radius = Single.Parse(strArrays[5], CultureInfo.InvariantCulture);
-                spawnerBumper.SpawnCount = Int32.Parse(strArrays[6]);
+                SpawnerBumper spawnerBumper = (SpawnerBumper)obj;
+                spawnerBumper.Force = Single.Parse(fields[4], CultureInfo.InvariantCulture);
+                spawnerBumper.Radius = Single.Parse(fields[5], CultureInfo.InvariantCulture);
+                spawnerBumper.SpawnCount = Int32.Parse(fields[6]);
                 return spawnerBumper;
             }
             if (lower == "teleportentrance")
             {
-                Buildistic.LevelObjects.TeleportEntrance teleportEntrance = (Buildistic.LevelObjects.TeleportEntrance)pointF;
-                teleportEntrance.Radius = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
+                TeleportEntrance teleportEntrance = (TeleportEntrance)obj;
+                teleportEntrance.Radius = Single.Parse(fields[4], CultureInfo.InvariantCulture);
                 // Every token after the radius is an exit name, so an entrance may list zero or
                 // more exits.
-                for (int i = 5; i < (int)strArrays.Length; i++)
+                for (int i = 5; i < fields.Length; i++)
                 {
-                    teleportEntrance.Exits.Add(new ExitLocator(strArrays[i]));
+                    teleportEntrance.Exits.Add(new ExitLocator(fields[i]));
                 }
                 return teleportEntrance;
             }
             if (lower == "teleportexit")
             {
-                Buildistic.LevelObjects.TeleportExit teleportExit = (Buildistic.LevelObjects.TeleportExit)pointF;
-                return teleportExit;
+                return obj;
             }
             if (lower == "goal")
             {
-                Buildistic.LevelObjects.Goal goal = (Buildistic.LevelObjects.Goal)pointF;
-                goal.quota = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
-                goal.Radius = Single.Parse(strArrays[5], CultureInfo.InvariantCulture);
+                Goal goal = (Goal)obj;
+                goal.quota = Single.Parse(fields[4], CultureInfo.InvariantCulture);
+                goal.Radius = Single.Parse(fields[5], CultureInfo.InvariantCulture);
                 return goal;
             }
             if (lower == "peg")
             {
-                Buildistic.LevelObjects.Peg peg = (Buildistic.LevelObjects.Peg)pointF;
-                peg.Radius = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
+                Peg peg = (Peg)obj;
+                peg.Radius = Single.Parse(fields[4], CultureInfo.InvariantCulture);
                 return peg;
             }
             if (lower == "turbine")
             {
-                Buildistic.LevelObjects.Turbine turbine = (Buildistic.LevelObjects.Turbine)pointF;
-                turbine.speed = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
-                turbine.Radius = Single.Parse(strArrays[5], CultureInfo.InvariantCulture);
+                Turbine turbine = (Turbine)obj;
+                turbine.speed = Single.Parse(fields[4], CultureInfo.InvariantCulture);
+                turbine.Radius = Single.Parse(fields[5], CultureInfo.InvariantCulture);
                 return turbine;
             }
             if (lower == "freeturbine")
             {
-                Buildistic.LevelObjects.FreeTurbine freeTurbine = (Buildistic.LevelObjects.FreeTurbine)pointF;
-                freeTurbine.Mass = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
-                freeTurbine.Radius = Single.Parse(strArrays[5], CultureInfo.InvariantCulture);
+                FreeTurbine freeTurbine = (FreeTurbine)obj;
+                freeTurbine.Mass = Single.Parse(fields[4], CultureInfo.InvariantCulture);
+                freeTurbine.Radius = Single.Parse(fields[5], CultureInfo.InvariantCulture);
                 return freeTurbine;
             }
             // Types the factory knows but this reader does not list return null, so the caller
@@ -333,10 +332,10 @@ namespace Buildistic
             {
                 return null;
             }
-            Buildistic.LevelObjects.HingedDoor hingedDoor = (Buildistic.LevelObjects.HingedDoor)pointF;
-            hingedDoor.Mass = Single.Parse(strArrays[4], CultureInfo.InvariantCulture);
-            hingedDoor.initialAng = Single.Parse(strArrays[5], CultureInfo.InvariantCulture);
-            hingedDoor.Radius = Single.Parse(strArrays[6], CultureInfo.InvariantCulture);
+            HingedDoor hingedDoor = (HingedDoor)obj;
+            hingedDoor.Mass = Single.Parse(fields[4], CultureInfo.InvariantCulture);
+            hingedDoor.initialAng = Single.Parse(fields[5], CultureInfo.InvariantCulture);
+            hingedDoor.Radius = Single.Parse(fields[6], CultureInfo.InvariantCulture);
             return hingedDoor;
         }
         
@@ -345,23 +344,23 @@ namespace Buildistic
         /// </summary>
         public List<RElement> findObjects(Rect r)
         {
-            List<RElement> RElements = new List<RElement>();
-            this.rTree.find(RElements, r);
-            return RElements;
+            List<RElement> found = new List<RElement>();
+            this.rTree.find(found, r);
+            return found;
         }
         
-        public List<Buildistic.LevelObjects.LevelObject> findObjectsByName(string name)
+        public List<LevelObject> findObjectsByName(string name)
         {
-            List<Buildistic.LevelObjects.LevelObject> LevelObjects = new List<Buildistic.LevelObjects.LevelObject>();
-            foreach (Buildistic.LevelObjects.LevelObject @object in this.objects)
+            List<LevelObject> found = new List<LevelObject>();
+            foreach (LevelObject obj in this.objects)
             {
-                if (@object.Name != name)
+                if (obj.Name != name)
                 {
                     continue;
                 }
-                LevelObjects.Add(@object);
+                found.Add(obj);
             }
-            return LevelObjects;
+            return found;
         }
         
         /// <summary>
@@ -379,14 +378,14 @@ namespace Buildistic
         /// The object must not already be in this level, since the list and the tree would then
         /// each hold it twice.
         /// </summary>
-        public void addObject(Buildistic.LevelObjects.LevelObject newObj)
+        public void addObject(LevelObject newObj)
         {
             newObj.ownerLevel = this;
             this.objects.Add(newObj);
             this.rTree.insert(newObj);
         }
         
-        public void deleteObject(Buildistic.LevelObjects.LevelObject obj)
+        public void deleteObject(LevelObject obj)
         {
             this.objects.Remove(obj);
             this.rTree.delete(obj);
@@ -397,7 +396,7 @@ namespace Buildistic
         /// The tree entry must be removed before rect changes, because deletion walks nodes using
         /// the old bounds.
         /// </summary>
-        public void updateObject(Buildistic.LevelObjects.LevelObject obj, Rect newRect)
+        public void updateObject(LevelObject obj, Rect newRect)
         {
             this.rTree.delete(obj);
             obj.rect = newRect;
@@ -411,50 +410,50 @@ namespace Buildistic
         /// </summary>
         public void draw(System.Drawing.Graphics gfx, Rect viewRegion)
         {
-            foreach (Track @object in this.tracks)
+            foreach (Track track in this.tracks)
             {
-                @object.Draw(gfx);
+                track.Draw(gfx);
             }
             // An empty view region draws every object without querying the index.
             if (viewRegion.isEmpty)
             {
-                foreach (Buildistic.LevelObjects.LevelObject levelObject in this.objects)
+                foreach (LevelObject levelObject in this.objects)
                 {
-                    if (levelObject.height != Buildistic.LevelObjects.LevelObject.HeightEnum.Z_BELOW)
+                    if (levelObject.height != LevelObject.HeightEnum.Z_BELOW)
                     {
                         continue;
                     }
                     levelObject.draw(gfx);
                 }
-                foreach (Buildistic.LevelObjects.LevelObject levelObject1 in this.objects)
+                foreach (LevelObject levelObject in this.objects)
                 {
-                    if (levelObject1.height <= Buildistic.LevelObjects.LevelObject.HeightEnum.Z_BELOW)
+                    if (levelObject.height <= LevelObject.HeightEnum.Z_BELOW)
                     {
                         continue;
                     }
-                    levelObject1.draw(gfx);
+                    levelObject.draw(gfx);
                 }
             }
             else
             {
-                List<RElement> RElements = this.findObjects(viewRegion);
-                foreach (RElement RElement in RElements)
+                List<RElement> found = this.findObjects(viewRegion);
+                foreach (RElement element in found)
                 {
-                    Buildistic.LevelObjects.LevelObject levelObject2 = (Buildistic.LevelObjects.LevelObject)RElement;
-                    if (levelObject2.height != Buildistic.LevelObjects.LevelObject.HeightEnum.Z_BELOW)
+                    LevelObject levelObject = (LevelObject)element;
+                    if (levelObject.height != LevelObject.HeightEnum.Z_BELOW)
                     {
                         continue;
                     }
-                    levelObject2.draw(gfx);
+                    levelObject.draw(gfx);
                 }
-                foreach (RElement RElement1 in RElements)
+                foreach (RElement element in found)
                 {
-                    Buildistic.LevelObjects.LevelObject levelObject3 = (Buildistic.LevelObjects.LevelObject)RElement1;
-                    if (levelObject3.height <= Buildistic.LevelObjects.LevelObject.HeightEnum.Z_BELOW)
+                    LevelObject levelObject = (LevelObject)element;
+                    if (levelObject.height <= LevelObject.HeightEnum.Z_BELOW)
                     {
                         continue;
                     }
-                    levelObject3.draw(gfx);
+                    levelObject.draw(gfx);
                 }
             }
         }
@@ -464,7 +463,7 @@ namespace Buildistic
         /// </summary>
         public string nameNewObject(string type)
         {
-            return String.Concat(type.ToString().ToLower(), this.objects.Count.ToString());
+            return String.Concat(type.ToLower(), this.objects.Count.ToString());
         }
         
         public int trackCount()
