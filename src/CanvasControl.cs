@@ -316,8 +316,8 @@ namespace Buildistic {
 
 				// Pixel deltas are divided by zoom to get world units, and Y is reversed. At zoom
 				// 2, moving 20 pixels right gives 10.
-				Global.levelEditor.MouseDrag( e, ( (int)e.X - (int)mouse_lastx ) / zoomFactor,
-										  ( (int)mouse_lasty - (int)e.Y ) / zoomFactor );
+				Global.levelEditor.MouseDrag( e, ( e.X - (int)mouse_lastx ) / zoomFactor,
+										  ( (int)mouse_lasty - e.Y ) / zoomFactor );
 
 				// Force redraw of the canvas
 				Update();

@@ -741,18 +741,18 @@ namespace Buildistic
             try
             {
                 // Create track and add it
-                TrackAttributes attsa;
+                TrackAttributes attrib;
                 // The same file is used as both the collision and render model, and the track is
                 // placed at the level origin.
-                attsa.collision_model = trackFile;
-                attsa.name = Path.GetFileNameWithoutExtension(trackFile);
-                attsa.render_model = trackFile;
-                attsa.x = 0;
-                attsa.y = 0;
-                Track addTrack = new Track(attsa);
+                attrib.collision_model = trackFile;
+                attrib.name = Path.GetFileNameWithoutExtension(trackFile);
+                attrib.render_model = trackFile;
+                attrib.x = 0;
+                attrib.y = 0;
+                Track track = new Track(attrib);
                 // Exceptions from building or adding the track are caught below, so a bad track
                 // file does not stop the editor.
-                theLevel.addTrack(addTrack);
+                theLevel.addTrack(track);
 
                 // Redraw
                 Global.canvas.Refresh();
